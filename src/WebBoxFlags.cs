@@ -1,0 +1,9 @@
+using System;
+
+namespace bririlin.unity.ui
+{
+	[Flags]
+	public enum WebBoxFlags
+	{
+	}
+}
