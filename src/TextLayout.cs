@@ -940,7 +940,7 @@ namespace bririlin.unity.ui
                         }
                         else if (!bOne)
                         {
-                            if (currentBlock != null)
+                            if (currentBlock != null && !first)
                             {
                                 chWidth = font.StringWidthF(currentBlock.text_ + c) - currentBlock.width_;
                             }
