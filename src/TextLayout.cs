@@ -1554,8 +1554,8 @@ namespace bririlin.unity.ui
             this.pos_ = length_ * 1000;
             // Backdates beginTime_ so the next Frame() already yields pos_ == length_ * 1000.
             // Frame() computes elapsed * speed_ / 50, so the elapsed time needed is length_ * 1000
-            // * 50 / speed_. For example, 10 characters at speed 1000 give 500 ms.
-            this.beginTime_ = JSystem.CurrentTimeMillis() - (((length_ * 1000) * 1000L) / speed_ / 20);
+            // * 50 / speed_, rounded up. For example, 10 characters at speed 1000 give 500 ms.
+            this.beginTime_ = JSystem.CurrentTimeMillis() - (((length_ * 1000) * 1000L + speed_ * 20 - 1) / speed_ / 20);
         }
 
         public bool IsEnd()
