@@ -257,12 +257,12 @@ namespace bririlin.unity.ui
                         {
                             color = int.Parse(pictographParam_[1]);
                         }
-                        // Offsets the button by half the font height (plus 1 horizontally) and
-                        // draws it at 100 / 400, a quarter of its size. A 24 px font offsets by
-                        // (13, 12).
-                        g.PushMatrix(Matrix.TranslateTemporary(y2, x2));
+                        // Moves to the block, offset by half the font height (plus 1
+                        // horizontally), and draws the button there at 100 / 400, a quarter of
+                        // its size. A 24 px font offsets by (13, 12).
+                        g.PushMatrix(Matrix.TranslateTemporary((int)(x + tx) + y2, (int)(y + ty) + x2));
                         g.PushMatrix(Matrix.ScaleTemporary(100f / DRAWING_BUTTON_FONT_SIZE, 100f / DRAWING_BUTTON_FONT_SIZE, 0f, 0f));
-                        R.Library.Kairolib.DrawButtons(g, (int)(x + tx), (int)(y + ty), kind, color, true);
+                        R.Library.Kairolib.DrawButtons(g, 0, 0, kind, color, true);
                         g.PopMatrix();
                         g.PopMatrix();
                         // A button always counts as one character toward the reveal budget.
