@@ -1269,9 +1269,9 @@ namespace bririlin.unity.ui
                         for (int i = 0; i < textBlocks_.Length; i++)
                         {
                             // overArea_ makes Draw clip to the box. It is recomputed on every
-                            // layout.
+                            // layout. An unbounded height never overflows.
                             if (textBlocks_ [i].x_ + textBlocks_ [i].width_ > width_
-                                || textBlocks_ [i].y_ + textBlocks_ [i].font_.GetHeight () > height_) {
+                                || (height_ != -1 && textBlocks_ [i].y_ + textBlocks_ [i].font_.GetHeight () > height_)) {
 								overArea_ = true;
 								break;
 							}
