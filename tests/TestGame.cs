@@ -50,11 +50,11 @@ namespace bririlin.unity.ui.Tests
 		}
 		
 		/// <summary>
-		/// The draw lines so far, and a fresh start.
+		/// The draw lines so far, without the default render mode, and a fresh start.
 		/// </summary>
 		public string[] Drawn()
 		{
-			string[] lines = Lines.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+			string[] lines = Lines.ToString().Replace(" mode=0,255,255", "").Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 			Lines.GetStringBuilder().Clear();
 			return lines;
 		}
