@@ -153,6 +153,7 @@ namespace bririlin.unity.ui
 			isClip_ = from.isClip_;
 			Seb = from.Seb;
 			FontSize = from.FontSize;
+			WidthMax = from.WidthMax;
 			Frame = from.Frame;
 			clip_.Set(from.clip_);
 			maskList_.Clear();
