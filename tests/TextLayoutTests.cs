@@ -10,9 +10,10 @@ namespace bririlin.unity.ui.Tests
 		
 		private TestGame game = new TestGame();
 		
-		private static TextLayout Layout(string text, float width = -1, float height = -1, int anchor = LEFT | TOP)
+		private static TextLayout Layout(string text, float width = -1, float height = -1, int anchor = LEFT | TOP, int fontSize = 12)
 		{
 			TextLayout layout = new TextLayout(false);
+			layout.SetFontSize(fontSize);
 			layout.SetSize(width, height);
 			layout.SetAnchor(anchor);
 			layout.SetText(text);
@@ -251,10 +252,7 @@ namespace bririlin.unity.ui.Tests
 		public void PicTagTakesTheIconsRoomAndDrawsItScaledByTheFont()
 		{
 			TextLayout.AddPictograph("i", game.Icon(TestGame.Sprite(1, 0, 0, 10, 10, 2, 0)), 0, 1, 0, 0, 1);
-			TextLayout layout = new TextLayout(false);
-			layout.SetFontSize(24);
-			layout.SetText("a<pic=i>b<pic=i,0,1,2,3>c");
-			layout.Flush();
+			TextLayout layout = Layout("a<pic=i>b<pic=i,0,1,2,3>c", fontSize: 24);
 			// Width: (offset 2 + 10 + margin 1) * 24 / 12 = 26, and 30 with the tag's x of 2.
 			Assert.Equal(new[] {
 				"DrawString 0,0 12x24 color=ff000000 size=24 \"a\"",
@@ -299,10 +297,7 @@ namespace bririlin.unity.ui.Tests
 		[Fact]
 		public void ButtonTakesASquareAndIsDrawnThroughTheButtonLibrary()
 		{
-			TextLayout layout = new TextLayout(false);
-			layout.SetFontSize(24);
-			layout.SetText("a<btn=3,1>b");
-			layout.Flush();
+			TextLayout layout = Layout("a<btn=3,1>b", fontSize: 24);
 			// Room 24 + 2; the library draws a 48 square at a quarter size, centred on the room.
 			Assert.Equal(new[] {
 				"DrawString 0,0 12x24 color=ff000000 size=24 \"a\"",
