@@ -26,9 +26,9 @@ namespace bririlin.unity.ui.example
 			res.seb = new Seb[] { star, null, null, new Seb(res, balloonFrames) };
 			IApplication app = new IApplication(res);
 			TextLayout.AddPictograph("star", star, 0);
-			Graphics gui = new Graphics(System.Console.Out, true);
+			Graphics gui = new Graphics(Console.Out, true);
 			
-			System.Console.WriteLine("# text layout");
+			Console.WriteLine("# text layout");
 			TextLayout layout = new TextLayout();
 			layout.SetSize(160, 40);
 			layout.SetSpeed(20000);
@@ -38,27 +38,27 @@ namespace bririlin.unity.ui.example
 			TextLayout.Draw(gui, "<co=00ff00>One-off</co> text", 10, 60, Graphics.GetColorOfRGB(0, 0, 0));
 			app.Update();
 			
-			System.Console.WriteLine("# balloon in the GUI pass");
+			Console.WriteLine("# balloon in the GUI pass");
 			new Balloon(balloonText).Draw(gui, 100, 120);
 			app.Update();
 			
-			System.Console.WriteLine("# balloon outside the GUI pass, then the render queue");
-			Graphics offscreen = new Graphics(System.Console.Out, false);
+			Console.WriteLine("# balloon outside the GUI pass, then the render queue");
+			Graphics offscreen = new Graphics(Console.Out, false);
 			offscreen.render_ = new RenderQueue();
 			offscreen.offscreen_ = new Image("screen", 320, 240);
 			new Balloon(balloonText, Balloon.COLOR_RED).Draw(offscreen, 100, 200);
 			app.Update();
 			offscreen.render_.OnGUI(gui);
 			
-			System.Console.WriteLine("# text table");
+			Console.WriteLine("# text table");
 			TextTable.SetTag("example");
 			int yes = TextTable.Regist("Yes");
 			int no = TextTable.Regist("No");
 			MemoryStream saved = new MemoryStream();
 			TextTable.Serialize(new OutputStream(saved));
 			TextTable.Deserialize(new InputStream(new MemoryStream(saved.ToArray())));
-			System.Console.WriteLine(yes + " " + TextTable.Get(yes));
-			System.Console.WriteLine(no + " " + TextTable.Get(no));
+			Console.WriteLine(yes + " " + TextTable.Get(yes));
+			Console.WriteLine(no + " " + TextTable.Get(no));
 		}
 		
 		private static int[] Sprite(int image, int sx, int sy, int width, int height)

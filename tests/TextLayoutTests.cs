@@ -124,13 +124,14 @@ namespace bririlin.unity.ui.Tests
 		public void FrameRevealsAtTheSpeedAndFlushRevealsEverything()
 		{
 			TextLayout layout = new TextLayout(false);
-			layout.SetSpeed(2222);
-			Assert.Equal(3333, layout.GetSpeed());
-			layout.SetText("abc\ndef");
+			// 2004 reveals 2 characters in the first Frame's 50 ms, and a 3rd only after 75 ms.
+			layout.SetSpeed(1336);
+			Assert.Equal(2004, layout.GetSpeed());
+			layout.SetText("ab\ncd");
 			Assert.Equal(12, layout.GetNextHeight());
 			layout.Frame();
 			Assert.False(layout.IsEnd());
-			Assert.Equal(new[] { "DrawString 10,10 18x12 color=ff000000 size=12 \"abc\"" }, Draw(layout, 10, 10));
+			Assert.Equal(new[] { "DrawString 10,10 12x12 color=ff000000 size=12 \"ab\"" }, Draw(layout, 10, 10));
 			
 			layout.Flush();
 			layout.Frame();
