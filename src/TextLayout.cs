@@ -159,6 +159,12 @@ namespace bririlin.unity.ui
                             // at draw_ 35 shows frame 11 % 10 = 1.
                             frame = (parent_.draw_ / wait) % pic.Seb.GetMaxFrame();
                         }
+                        else if (frame >= pic.Seb.GetMaxFrame())
+                        {
+                            // Clamped to the last frame, as in layout, so the bounding rect
+                            // lookup stays in range.
+                            frame = pic.Seb.GetMaxFrame() - 1;
+                        }
                         // Sprite coordinates scale with font height / 12, so a 24 px font draws
                         // them at twice the size.
                         float scale = this.font_.GetHeight() / 12.0f;

@@ -293,6 +293,8 @@ namespace bririlin.unity.ui.Tests
 			game.G.PushRenderMode(0, 128, 255);
 			Assert.Contains("mode=1,100,155", Draw(Layout("<pic=i,1>"))[0]);
 			game.G.PopRenderMode();
+			// A frame past the last is drawn as the last, as it is laid out.
+			Assert.Contains("icon from 24,0", Draw(Layout("<pic=i,9>"))[0]);
 		}
 		
 		[Fact]
