@@ -1116,6 +1116,8 @@ namespace bririlin.unity.ui
                             // A fresh block follows each icon so that later text never appends to
                             // the icon block. first stays false so this block receives that text.
                             currentBlock = new TextBlock(this, font, color, 0, 0, sizeAdd);
+                            currentBlock.borderColor_ = borderColor;
+                            currentBlock.isBold_ = isBold;
                             vec.AddElement(currentBlock);
                         }
                         else if (isButton)
@@ -1129,6 +1131,8 @@ namespace bririlin.unity.ui
                                 textWidth_ = lineWidth;
                             }
                             currentBlock = new TextBlock(this, font, color, 0, 0, sizeAdd);
+                            currentBlock.borderColor_ = borderColor;
+                            currentBlock.isBold_ = isBold;
                             vec.AddElement(currentBlock);
                         }
                         else if (chWidth > 0 || bOne)
