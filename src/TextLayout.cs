@@ -1425,7 +1425,16 @@ namespace bririlin.unity.ui
                     if (overArea_)
                     {
                         // The extra boxH widens only the clip, not the layout or the culling.
-                        g.ClipRect(dx, dy, width_, height_ + boxH, true);
+                        // An unbounded height clips only the sides, as the text may stand above
+                        // dy when anchored to the middle or the bottom.
+                        if (height_ == -1)
+                        {
+                            g.ClipRect(dx, int.MinValue, width_, uint.MaxValue, true);
+                        }
+                        else
+                        {
+                            g.ClipRect(dx, dy, width_, height_ + boxH, true);
+                        }
                     }
                     // pos_ is in thousandths, so this is the number of whole characters revealed.
                     // Each block subtracts what it consumed.

@@ -168,6 +168,11 @@ namespace bririlin.unity.ui.Tests
 			Assert.True(layout.overArea_);
 			Assert.False(Layout("a\nb", 40, 26).overArea_);
 			Assert.False(Layout("a\nb\nc", 40).overArea_);
+			// Too narrow, with no height: clipped at the sides only, also above the origin.
+			Assert.Equal(new[] {
+				"DrawString 10,-16 6x12 color=ff000000 size=12 \"a\"",
+				"DrawString 10,-2 6x12 color=ff000000 size=12 \"b\"",
+			}, Draw(Layout("ab", 5, -1, LEFT | BOTTOM), 10, 10));
 			TextLayout.SetRenderRectVisible(true);
 			try {
 				Assert.Equal(new[] {
