@@ -932,6 +932,7 @@ namespace bririlin.unity.ui
 
                         // 改行のため横幅は0
                         float chWidth = 0;
+                        bool hang = false;
                         if (pictograph)
                         {
                             chWidth = pictographWidth;
@@ -965,7 +966,9 @@ namespace bririlin.unity.ui
                             // space でなくても、句読点なら挿入しない
                             if (format_ && (c == '。' || c == '、'))
                             {
+                                // It hangs past the edge: kept on this line with no width.
                                 chWidth = 0;
+                                hang = true;
                             }
                             else
                             {
@@ -1091,7 +1094,7 @@ namespace bririlin.unity.ui
 
                         // A block is created only when something visible arrives, so tags and line
                         // feeds alone never leave empty blocks.
-                        if ((chWidth > 0 || pictograph || isButton || bOne) & first)
+                        if ((chWidth > 0 || pictograph || isButton || bOne || hang) & first)
                         {
                             currentBlock = new TextBlock(this, font, color, 0, 0, sizeAdd);
                             if (!pictograph)
@@ -1135,9 +1138,9 @@ namespace bririlin.unity.ui
                             currentBlock.isBold_ = isBold;
                             vec.AddElement(currentBlock);
                         }
-                        else if (chWidth > 0 || bOne)
+                        else if (chWidth > 0 || bOne || hang)
                         {
-                            if (!bOne)
+                            if (!bOne && !hang)
                             {
                                 // Measured again because a line feed above may have started a new
                                 // block, and the width must be the increase over that block's

@@ -68,6 +68,16 @@ namespace bririlin.unity.ui.Tests
 				"DrawString 0,0 60x12 color=ff000000 size=12 \"aaa bbb cc\"",
 				"DrawString 0,14 6x12 color=ff000000 size=12 \"c\"",
 			}, Draw(Layout("aaa bbb ccc", 60)));
+			// With the text format on, a stop at the edge hangs past it and is kept.
+			TextLayout layout = new TextLayout(false);
+			layout.SetSize(24, -1);
+			layout.SetTextFormat(true);
+			layout.SetText("\u3042\u3044\u3002\u3046");
+			layout.Flush();
+			Assert.Equal(new[] {
+				"DrawString 0,0 36x12 color=ff000000 size=12 \"\u3042\u3044\u3002\"",
+				"DrawString 0,14 12x12 color=ff000000 size=12 \"\u3046\"",
+			}, Draw(layout));
 		}
 		
 		[Fact]
