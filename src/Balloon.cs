@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using bririlin.unity.graphics;
 using bririlin.unity.math;
 using bririlin.unity.native;
@@ -170,7 +169,7 @@ namespace bririlin.unity.ui
 		
 		internal void SetClip(int x, int y, int width, int height)
 		{
-			clip_.Set((float)x, (float)y, (float)(x + width), (float)(y + height));
+			clip_.Set(x, y, x + width, y + height);
 			isClip_ = true;
 		}
 		
@@ -260,7 +259,7 @@ namespace bririlin.unity.ui
 			Draw(g, x, y, Matrix4x4.identity);
 		}
 		
-		private static RectangleF Draw_tmp = new RectangleF();
+		private static RectangleF rectBuf_ = new RectangleF();
 		public void Draw(Graphics g, float x, float y, Matrix4x4 matrix)
 		{
 			Text = Language.LT(Text);
@@ -273,7 +272,7 @@ namespace bririlin.unity.ui
 					// A 60x20 reference rect is mapped through the current transform, and the
 					// smaller axis ratio is used. For example, 120x30 gives 2 and 1.5, so 1.5 is
 					// used.
-					RectangleF trans = g.GetTransRectGUI(0, 0, OFF_W, OFF_H, Draw_tmp);
+					RectangleF trans = g.GetTransRectGUI(0, 0, OFF_W, OFF_H, rectBuf_);
 					float scaleX = trans.Width() / OFF_W;
 					float scaleY = trans.Height() / OFF_H;
 					float pScale = (scaleX < scaleY) ? scaleX : scaleY;
@@ -341,10 +340,10 @@ namespace bririlin.unity.ui
 			// Without a Seb, all border sizes are 0 and no frame is drawn.
 			if (seb != null) {
 				res = seb.Resource.img;
-				lw = (int)seb.GetBoundingRect(0)[2];
-				rw = (int)seb.GetBoundingRect(2)[2];
-				th = (int)seb.GetBoundingRect(0)[3];
-				bh = (int)seb.GetBoundingRect(6)[3];
+				lw = seb.GetBoundingRect(0)[2];
+				rw = seb.GetBoundingRect(2)[2];
+				th = seb.GetBoundingRect(0)[3];
+				bh = seb.GetBoundingRect(6)[3];
 			}
 			int balloonWidth = lw + leftSpace_ + textAdd + rightSpace_ + rw;
 			int balloonHeight = th + topSpace_ + bottomSpace_ + bh;
@@ -380,7 +379,7 @@ namespace bririlin.unity.ui
 			if (isClip_) {
 				Vector3 s = matrix.MultiplyPoint(new Vector3(clip_.left, clip_.top));
 				Vector3 e = matrix.MultiplyPoint(new Vector3(clip_.right, clip_.bottom));
-				RectangleF clip = Draw_tmp;
+				RectangleF clip = rectBuf_;
 				clip.Set(
 						 s.x / Scale / Scale - drawX / Scale / Scale / scale2_,
 						 s.y / Scale / Scale - drawY / Scale / Scale / scale2_,
@@ -422,7 +421,7 @@ namespace bririlin.unity.ui
 			foreach (Rectangle v in maskList_) {
 				Vector3 s = matrix.MultiplyPoint(new Vector3(v.left, v.top));
 				Vector3 e = matrix.MultiplyPoint(new Vector3(v.right, v.bottom));
-				RectangleF mask = Draw_tmp;
+				RectangleF mask = rectBuf_;
 				mask.Set(
 						 s.x / Scale / Scale - drawX / Scale / Scale / scale2_,
 						 s.y / Scale / Scale - drawY / Scale / Scale / scale2_,
@@ -516,9 +515,9 @@ namespace bririlin.unity.ui
 				ry = y - balloonHeight + 2f + topSpace_;
 				float textX = rx + lw + leftSpace_ - (width - textAdd) / 2f;
 				// Fonts smaller than 9 are shifted down by half the difference. Size 7 gives +1.
-				float textY = (float)ry + (9 - fontSize) / 2f;
+				float textY = ry + (9 - fontSize) / 2f;
 				// Text containing '<' goes through DrawString2; the shadow uses the same choice.
-				bool withColorTag = Text.Contains<char>('<');
+				bool withColorTag = Text.Contains('<');
 				if (isShadow_) {
 					// The shadow draws the text with colour tags removed and pictographs hidden.
 					// The pictograph setting is restored afterwards.
