@@ -588,13 +588,13 @@ namespace bririlin.unity.ui
                 //double accent sign
                 //avoid to draw the 2 letters at different
                 //positions in list game
-                bool IsAccent = false;
+                bool wordWrap = false;
                 // Word wrapping applies only to multi-line, non-Japanese-style layouts whose text
                 // contains a space. Text without any space is wrapped per character.
                 if (!Language.IsJapaneseStyleTextLayout() && multiLine_ && text_.Contains(' '))
                 {
                     //The case of english or chinese
-                    IsAccent = true;
+                    wordWrap = true;
                 }
                 Font backup = this.font_;
                 if (!localizeFontEnable_)
@@ -616,7 +616,7 @@ namespace bririlin.unity.ui
                     Font.LT_DISABLE_TEXTLAYOUT = true;
 
 
-                    int sizeAdd = 0;
+                    int blink = 0;
                     int color = this.color_;
                     // The low three bits hold the horizontal anchor and bits 4 to 6 the vertical
                     // one. <po=> tags override both per line.
@@ -781,11 +781,11 @@ namespace bririlin.unity.ui
                                         // The value becomes the blink period of the blocks that
                                         // follow. Frame() then shows such a block for that many
                                         // frames and hides it for as many.
-                                        sizeAdd = value;
+                                        blink = value;
                                     }
                                     else if (article == 7)
                                     { // </bl>
-                                        sizeAdd = 0;
+                                        blink = 0;
                                     }
                                     else if (article == 8)
                                     {
@@ -839,10 +839,10 @@ namespace bririlin.unity.ui
                                                     frame = int.Parse(param[1]);
                                                 }
                                             }
-                                            int _x = pic.X;
+                                            int paramX = pic.X;
                                             if (3 < param.Length && param[3].Length > 0)
                                             {
-                                                _x = int.Parse(param[3]);
+                                                paramX = int.Parse(param[3]);
                                             }
                                             // init default ペクトグラフフレームの境界領域に
                                             float max_x, max_y;
@@ -871,7 +871,7 @@ namespace bririlin.unity.ui
                                             // For example, offset 2, edge 20 and margin 1 give 23,
                                             // and a 24 px font gives 46. If the key is not
                                             // registered, the width stays 0.
-                                            pictographWidth = _x + (int)(max_x + 0.9f) + pic.Margin;
+                                            pictographWidth = paramX + (int)(max_x + 0.9f) + pic.Margin;
                                             float scale = font.GetHeight() / 12.0f;
                                             pictographWidth = (int)(pictographWidth * scale + 0.01f);
                                         }
@@ -978,7 +978,7 @@ namespace bririlin.unity.ui
                         // 英語分かち書き記号"'" '"' '(' ')' 等の設定分かち書き文字で終わる場合
                         // 次の設定分かち書き文字までの長さが横幅をオーバーするときには行改行
                         // 日本語時はここを通らない
-                        if (IsAccent && kankaku && c != ' ')
+                        if (wordWrap && kankaku && c != ' ')
                         {
                             int j = str.Length;
                             // Look-ahead to the end of the current word: the next space, '\n' or
@@ -996,8 +996,8 @@ namespace bririlin.unity.ui
                                 float width = 0.0f;
                                 for (int k = i; k < j; k++)
                                 {
-                                    char czek = str.CharAt(k);
-                                    if (czek == '<')
+                                    char wordChar = str.CharAt(k);
+                                    if (wordChar == '<')
                                     {
                                         // Known style tags inside the word are skipped so their
                                         // markup is not counted as width.
@@ -1014,7 +1014,7 @@ namespace bririlin.unity.ui
                                             }
                                         }
                                     }
-                                    width += font.StringWidthF(JString.ValueOf(czek));
+                                    width += font.StringWidthF(JString.ValueOf(wordChar));
                                 }
                                 if (this.width_ != -1 && lineWidth + width > this.width_ - x)
                                 {
@@ -1023,7 +1023,7 @@ namespace bririlin.unity.ui
                                     // and it falls back to per-character wrapping.
                                     if (i == 0)
                                     {
-                                        IsAccent = false;
+                                        wordWrap = false;
                                     }
                                     else
                                     {
@@ -1096,7 +1096,7 @@ namespace bririlin.unity.ui
                         // feeds alone never leave empty blocks.
                         if ((chWidth > 0 || pictograph || isButton || bOne || hang) & first)
                         {
-                            currentBlock = new TextBlock(this, font, color, 0, 0, sizeAdd);
+                            currentBlock = new TextBlock(this, font, color, 0, 0, blink);
                             if (!pictograph)
                             {
                                 currentBlock.borderColor_ = borderColor;
@@ -1118,7 +1118,7 @@ namespace bririlin.unity.ui
                             }
                             // A fresh block follows each icon so that later text never appends to
                             // the icon block. first stays false so this block receives that text.
-                            currentBlock = new TextBlock(this, font, color, 0, 0, sizeAdd);
+                            currentBlock = new TextBlock(this, font, color, 0, 0, blink);
                             currentBlock.borderColor_ = borderColor;
                             currentBlock.isBold_ = isBold;
                             vec.AddElement(currentBlock);
@@ -1133,7 +1133,7 @@ namespace bririlin.unity.ui
                             {
                                 textWidth_ = lineWidth;
                             }
-                            currentBlock = new TextBlock(this, font, color, 0, 0, sizeAdd);
+                            currentBlock = new TextBlock(this, font, color, 0, 0, blink);
                             currentBlock.borderColor_ = borderColor;
                             currentBlock.isBold_ = isBold;
                             vec.AddElement(currentBlock);
