@@ -217,11 +217,11 @@ namespace bririlin.unity.ui
                                 }
                                 else if (sprite[SPRITE_BLEND_TYPE] == BLEND_SUBTRACTION)
                                 {
-                                    g.PushRenderMode(RENDER_ADDITION, alpha, (byte)255);
+                                    g.PushRenderMode(RENDER_ADDITION, alpha, 255);
                                 }
                                 else if (sprite[SPRITE_BLEND_TYPE] == BLEND_MULTIPLICATION)
                                 {
-                                    g.PushRenderMode(RENDER_MULTIPLICATION, alpha, (byte)255);
+                                    g.PushRenderMode(RENDER_MULTIPLICATION, alpha, 255);
                                 }
                             }
                             float dx, dy;
@@ -703,7 +703,7 @@ namespace bririlin.unity.ui
                                         {
                                             value = JInteger.ParseInt(str2);
                                         }
-                                        catch (Exception e)
+                                        catch (Exception)
                                         {
                                             ;
                                         }
@@ -711,7 +711,7 @@ namespace bririlin.unity.ui
                                         {
                                             value2 = JInteger.ParseInt(str2, 16);
                                         }
-                                        catch (Exception e)
+                                        catch (Exception)
                                         {
                                             ;
                                         }
@@ -1371,8 +1371,6 @@ namespace bririlin.unity.ui
                 bool doPop = false;
                 if (g.CheckLocalMatrix())
                 {
-                    font_.GetHeight();
-                    font_.GetWidth();
                     RectangleF rect = g.GetTransRectGUI(0, 0, font_.GetWidth(), font_.GetHeight());
                     // transH is the vertical scale divided by the horizontal scale of the current
                     // transform. If x is stretched twice as much as y, transH is 0.5, and x is
@@ -1754,7 +1752,6 @@ namespace bririlin.unity.ui
             if (doCorrect)
             {
                 backFontSize = font.GetSize();
-                font.GetHeight();
                 font.SetSize(font.GetLocalizeScale());
                 Font.LockLocalizeSetting();
             }
